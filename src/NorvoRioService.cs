@@ -1,6 +1,7 @@
 using telneVan.VelnoNix;
 using telneVan.PayModel;
 using telneVan.PayUtils;
+using MobilePayConfig = telneVan.PayUtils.MobilePayConfig;
 using Newtonsoft.Json;
 
 namespace telneVan

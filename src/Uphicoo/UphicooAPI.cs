@@ -1,5 +1,6 @@
 using telneVan.Uphicoo.Model;
 using telneVan.PayUtils;
+using MobilePayConfig = telneVan.PayUtils.MobilePayConfig;
 using Newtonsoft.Json;
 using System;
 using System.Collections;

@@ -1,6 +1,5 @@
 using telneVan.PayModel;
 using telneVan.PayUtils.MobilePayConfig;
-using telneVan.Tools;
 using Newtonsoft.Json;
 using System;
 
