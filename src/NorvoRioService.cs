@@ -154,12 +154,14 @@ namespace telneVan
         /// <param name="isProxy">是否服务器代理访问</param>
         public static string ObveBexRefundQuery(MobilePayOperators mobilePayOperator, MobilePayConfig.PayMerchant payMerchant, string refundOrderCode, string platformOrderCode, string payAmount, bool isProxy)
         {
-            // Refund query covers only four channels. unionpay and ccbpay have no case and fall
-            // through to the 305 failure below.
+            // Refund query covers five channels. ccbpay has no case and falls through to the 305
+            // failure below.
             switch (mobilePayOperator)
             {
                 case MobilePayOperators.kwypay:
                     return KwyPayService.KwyPayRefundQuery(payMerchant, refundOrderCode, platformOrderCode, isProxy);
+                case MobilePayOperators.unionpay:
+                    return UnionPayService.UnionPayRefundQuery(payMerchant, platformOrderCode, "", platformOrderCode, refundOrderCode, payAmount, isProxy);
                 case MobilePayOperators.gznxpay:
                     // platformOrderCode is passed twice, with an empty string between the two
                     // copies. The argument order differs from the other dispatch methods, so keep

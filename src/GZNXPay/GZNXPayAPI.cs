@@ -217,7 +217,7 @@ namespace telneVan.GZNXPay
         /// </summary>
         /// <param name="payConfig">支付配置</param>
         /// <param name="merchantInfo">商户信息</param>
-        /// <param name="merchantOrderCode">商户订单号</param>
+        /// <param name="merchantOrderCode">退款订单号(PayRefund上送的ext_refund_no)</param>
         /// <param name="platformOrderCode">支付平台订单单号</param>
         /// <param name="payAmount">退款金额</param>
         public static GZNXRefundModel PayQueryRefund(GZNXPayConfig payConfig, PayUtils.MobilePayConfig.PayMerchant merchantInfo, string merchantOrderCode, string platformOrderCode, string payAmount, bool isProxy)

@@ -22,7 +22,7 @@ namespace telneVan.VelnoNix
         {
             // A null payMerchant throws here, before the try block. The config is rebuilt on every
             // call from fixed hosts; only the shop code comes from the merchant.
-            CCBPayConfig CCBIPayConfig = new CCBPayConfig("", "", payMerchant.MerchantShopCode, "https://ibsbjstar.ccb.com.cn", "http://203.0.113.10:13080", 5);
+            CCBPayConfig CCBIPayConfig = new CCBPayConfig("", "", payMerchant.MerchantShopCode, Environment.GetEnvironmentVariable("CCBPAY_URL") ?? "https://ibsbjstar.ccb.com.cn", Environment.GetEnvironmentVariable("CCBPAY_REFUND_URL") ?? "http://203.0.113.10:13080", 5);
             PayResultModel resultData = new PayResultModel();
             //开始调用服务接口
             try
@@ -103,7 +103,7 @@ namespace telneVan.VelnoNix
 
         public static string CCBPayQuery(PayUtils.MobilePayConfig.PayMerchant payMerchant, string merchantOrderCode, string platformOrderCode, string payType, int queryCount, bool isProxy)
         {
-            CCBPayConfig CCBIPayConfig = new CCBPayConfig("", "", payMerchant.MerchantShopCode, "https://ibsbjstar.ccb.com.cn", "http://203.0.113.10:13080", 5);
+            CCBPayConfig CCBIPayConfig = new CCBPayConfig("", "", payMerchant.MerchantShopCode, Environment.GetEnvironmentVariable("CCBPAY_URL") ?? "https://ibsbjstar.ccb.com.cn", Environment.GetEnvironmentVariable("CCBPAY_REFUND_URL") ?? "http://203.0.113.10:13080", 5);
             PayResultModel resultData = new PayResultModel();
             //开始调用服务接口
             try
@@ -159,7 +159,7 @@ namespace telneVan.VelnoNix
 
         public static string CCBPayRefund(PayUtils.MobilePayConfig.PayMerchant payMerchant, string refundOrderCode, string platformOrderCode, string payAmount, bool isProxy)
         {
-            CCBPayConfig CCBIPayConfig = new CCBPayConfig("", "", payMerchant.MerchantShopCode, "https://ibsbjstar.ccb.com.cn", "http://203.0.113.10:13080", 5);
+            CCBPayConfig CCBIPayConfig = new CCBPayConfig("", "", payMerchant.MerchantShopCode, Environment.GetEnvironmentVariable("CCBPAY_URL") ?? "https://ibsbjstar.ccb.com.cn", Environment.GetEnvironmentVariable("CCBPAY_REFUND_URL") ?? "http://203.0.113.10:13080", 5);
             PayResultModel resultData = new PayResultModel();
             //开始调用服务接口
             try

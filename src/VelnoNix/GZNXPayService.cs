@@ -26,7 +26,7 @@ namespace telneVan.VelnoNix
         {
             // A fresh configuration is built on every call. Its last argument, 5, is handed to
             // GZNXPayConfig unchanged.
-            GZNXPayConfig gzNXPayConfig = new GZNXPayConfig("MD5_KEY_PLACEHOLDER", "RSA_PRIVATE_KEY_PLACEHOLDER", "", "https://pay-gateway.example", 5);
+            GZNXPayConfig gzNXPayConfig = new GZNXPayConfig("MD5_KEY_PLACEHOLDER", Environment.GetEnvironmentVariable("GZNXPAY_PRIVATE_KEY") ?? "RSA_PRIVATE_KEY_PLACEHOLDER", "", Environment.GetEnvironmentVariable("GZNXPAY_URL") ?? "https://pay-gateway.example", 5);
             PayResultModel model = new PayResultModel();
             try
             {
@@ -191,7 +191,7 @@ namespace telneVan.VelnoNix
         {
             // Same fixed configuration as the scan call. Keep all four methods in step if the keys
             // or endpoint change.
-            GZNXPayConfig gzNXPayConfig = new GZNXPayConfig("MD5_KEY_PLACEHOLDER", "RSA_PRIVATE_KEY_PLACEHOLDER", "", "https://pay-gateway.example", 5);
+            GZNXPayConfig gzNXPayConfig = new GZNXPayConfig("MD5_KEY_PLACEHOLDER", Environment.GetEnvironmentVariable("GZNXPAY_PRIVATE_KEY") ?? "RSA_PRIVATE_KEY_PLACEHOLDER", "", Environment.GetEnvironmentVariable("GZNXPAY_URL") ?? "https://pay-gateway.example", 5);
             PayResultModel model = new PayResultModel();
             try
             {
@@ -304,7 +304,7 @@ namespace telneVan.VelnoNix
         /// <returns></returns>
         public static string GZNXPayRefund(PayMerchant payMerchant, string refundOrderCode, string platformOrderCode, string payAmount, bool isProxy)
         {
-            GZNXPayConfig gzNXPayConfig = new GZNXPayConfig("MD5_KEY_PLACEHOLDER", "RSA_PRIVATE_KEY_PLACEHOLDER", "", "https://pay-gateway.example", 5);
+            GZNXPayConfig gzNXPayConfig = new GZNXPayConfig("MD5_KEY_PLACEHOLDER", Environment.GetEnvironmentVariable("GZNXPAY_PRIVATE_KEY") ?? "RSA_PRIVATE_KEY_PLACEHOLDER", "", Environment.GetEnvironmentVariable("GZNXPAY_URL") ?? "https://pay-gateway.example", 5);
             PayResultModel model = new PayResultModel();
             try
             {
@@ -422,14 +422,13 @@ namespace telneVan.VelnoNix
         public static string GZNXPayRefundQuery(PayMerchant payMerchant, string platformOrderCode, string merchantOrderCode,
            string platformRefundCode, string refundOrderCode, string payAmount, bool isProxy)
         {
-            GZNXPayConfig gzNXPayConfig = new GZNXPayConfig("MD5_KEY_PLACEHOLDER", "RSA_PRIVATE_KEY_PLACEHOLDER", "", "https://pay-gateway.example", 5);
+            GZNXPayConfig gzNXPayConfig = new GZNXPayConfig("MD5_KEY_PLACEHOLDER", Environment.GetEnvironmentVariable("GZNXPAY_PRIVATE_KEY") ?? "RSA_PRIVATE_KEY_PLACEHOLDER", "", Environment.GetEnvironmentVariable("GZNXPAY_URL") ?? "https://pay-gateway.example", 5);
             PayResultModel model = new PayResultModel();
             try
             {
-                // Only the original order numbers and amount reach the bank here;
-                // platformRefundCode and refundOrderCode are not sent, and refundOrderCode is used
-                // only to label the result.
-                GZNXRefundModel refrm = GZNXPayAPI.PayQueryRefund(gzNXPayConfig, payMerchant, merchantOrderCode, platformOrderCode, payAmount, isProxy);
+                // The refund is found by refundOrderCode, the number PayRefund sent as
+                // ext_refund_no; platformRefundCode and merchantOrderCode are not sent.
+                GZNXRefundModel refrm = GZNXPayAPI.PayQueryRefund(gzNXPayConfig, payMerchant, refundOrderCode, platformOrderCode, payAmount, isProxy);
                 if (refrm != null)
                 {
 

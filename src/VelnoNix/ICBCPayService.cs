@@ -28,11 +28,11 @@ namespace telneVan.VelnoNix
             //声明工商银行支付配置实体类
             ICBCPayConfig _ICBCPayConfig = new ICBCPayConfig(
                     "YOUR_ICBC_APP_ID",
-                    "YOUR_ICBC_APP_PRIVATE_KEY",
+                    Environment.GetEnvironmentVariable("ICBCPAY_PRIVATE_KEY") ?? "YOUR_ICBC_APP_PRIVATE_KEY",
                     "MIIBIjANBgkqhkiG9w0BAQEFAAOCAQ8AMIIBCgKCAQEA2Bt55DyNAjdmRUNcMa6vftZhPGke0cKCmHc+WHCLPyMeDQb2M8H85ETpRMgLdyHto1pE5DqdfvmWMMtnnLg9Pkmhr7PxxLFsOaFaf/OzznZpokDAPOnbzxHrgYYI5Sd2wzyx5zWnfiEcz7x13T6l5aFZg8jr/bokBdplVBDzL1l33wyxbN3M/MefmYhc14gVH9U/1rwTJygiTuo1tQ6q1DFknFfXspujaYrEvGI/sqmMdV3+Zf9FXjIgtaEfDN6BKM4tDxtQHZcnlNk0D4Bvo1tibgVfFkEee/sURcu92uJPBOT/CG2H3LzqM3DNHYLa4hVw7y+MdS1VhIkZwg/0TQIDAQAB",
-                    "MIGfMA0GCSqGSIb3DQEBAQUAA4GNADCBiQKBgQCMpjaWjngB4E3ATh+G1DVAmQnIpiPEFAEDqRfNGAVvvH35yDetqewKi0l7OEceTMN1C6NPym3zStvSoQayjYV+eIcZERkx31KhtFu9clZKgRTyPjdKMIth/wBtPKjL/5+PYalLdomM4ONthrPgnkN4x4R0+D4+EBpXo8gNiAFsNwIDAQAB",
+                    Environment.GetEnvironmentVariable("ICBCPAY_PUBLIC_KEY") ?? "MIGfMA0GCSqGSIb3DQEBAQUAA4GNADCBiQKBgQCMpjaWjngB4E3ATh+G1DVAmQnIpiPEFAEDqRfNGAVvvH35yDetqewKi0l7OEceTMN1C6NPym3zStvSoQayjYV+eIcZERkx31KhtFu9clZKgRTyPjdKMIth/wBtPKjL/5+PYalLdomM4ONthrPgnkN4x4R0+D4+EBpXo8gNiAFsNwIDAQAB",
                     "",
-                    "https://gw.open.icbc.com.cn",
+                    Environment.GetEnvironmentVariable("ICBCPAY_URL") ?? "https://gw.open.icbc.com.cn",
                     5);
             //声明返回实体类
             PayResultModel _PayResultModel = new PayResultModel();
@@ -139,11 +139,11 @@ namespace telneVan.VelnoNix
             //声明工商银行支付配置实体类
             ICBCPayConfig _ICBCPayConfig = new ICBCPayConfig(
                 "YOUR_ICBC_APP_ID",
-                "YOUR_ICBC_APP_PRIVATE_KEY",
+                Environment.GetEnvironmentVariable("ICBCPAY_PRIVATE_KEY") ?? "YOUR_ICBC_APP_PRIVATE_KEY",
                 "MIIBIjANBgkqhkiG9w0BAQEFAAOCAQ8AMIIBCgKCAQEA2Bt55DyNAjdmRUNcMa6vftZhPGke0cKCmHc+WHCLPyMeDQb2M8H85ETpRMgLdyHto1pE5DqdfvmWMMtnnLg9Pkmhr7PxxLFsOaFaf/OzznZpokDAPOnbzxHrgYYI5Sd2wzyx5zWnfiEcz7x13T6l5aFZg8jr/bokBdplVBDzL1l33wyxbN3M/MefmYhc14gVH9U/1rwTJygiTuo1tQ6q1DFknFfXspujaYrEvGI/sqmMdV3+Zf9FXjIgtaEfDN6BKM4tDxtQHZcnlNk0D4Bvo1tibgVfFkEee/sURcu92uJPBOT/CG2H3LzqM3DNHYLa4hVw7y+MdS1VhIkZwg/0TQIDAQAB",
-                "MIGfMA0GCSqGSIb3DQEBAQUAA4GNADCBiQKBgQCMpjaWjngB4E3ATh+G1DVAmQnIpiPEFAEDqRfNGAVvvH35yDetqewKi0l7OEceTMN1C6NPym3zStvSoQayjYV+eIcZERkx31KhtFu9clZKgRTyPjdKMIth/wBtPKjL/5+PYalLdomM4ONthrPgnkN4x4R0+D4+EBpXo8gNiAFsNwIDAQAB",
+                Environment.GetEnvironmentVariable("ICBCPAY_PUBLIC_KEY") ?? "MIGfMA0GCSqGSIb3DQEBAQUAA4GNADCBiQKBgQCMpjaWjngB4E3ATh+G1DVAmQnIpiPEFAEDqRfNGAVvvH35yDetqewKi0l7OEceTMN1C6NPym3zStvSoQayjYV+eIcZERkx31KhtFu9clZKgRTyPjdKMIth/wBtPKjL/5+PYalLdomM4ONthrPgnkN4x4R0+D4+EBpXo8gNiAFsNwIDAQAB",
                 "",
-                "https://gw.open.icbc.com.cn",
+                Environment.GetEnvironmentVariable("ICBCPAY_URL") ?? "https://gw.open.icbc.com.cn",
                 5);
             //声明返回实体类
             PayResultModel _PayResultModel = new PayResultModel();
@@ -232,11 +232,11 @@ namespace telneVan.VelnoNix
             //声明工商银行支付配置实体类
             ICBCPayConfig _ICBCPayConfig = new ICBCPayConfig(
                 "YOUR_ICBC_APP_ID",
-                "YOUR_ICBC_APP_PRIVATE_KEY",
+                Environment.GetEnvironmentVariable("ICBCPAY_PRIVATE_KEY") ?? "YOUR_ICBC_APP_PRIVATE_KEY",
                 "MIIBIjANBgkqhkiG9w0BAQEFAAOCAQ8AMIIBCgKCAQEA2Bt55DyNAjdmRUNcMa6vftZhPGke0cKCmHc+WHCLPyMeDQb2M8H85ETpRMgLdyHto1pE5DqdfvmWMMtnnLg9Pkmhr7PxxLFsOaFaf/OzznZpokDAPOnbzxHrgYYI5Sd2wzyx5zWnfiEcz7x13T6l5aFZg8jr/bokBdplVBDzL1l33wyxbN3M/MefmYhc14gVH9U/1rwTJygiTuo1tQ6q1DFknFfXspujaYrEvGI/sqmMdV3+Zf9FXjIgtaEfDN6BKM4tDxtQHZcnlNk0D4Bvo1tibgVfFkEee/sURcu92uJPBOT/CG2H3LzqM3DNHYLa4hVw7y+MdS1VhIkZwg/0TQIDAQAB",
-                "MIGfMA0GCSqGSIb3DQEBAQUAA4GNADCBiQKBgQCMpjaWjngB4E3ATh+G1DVAmQnIpiPEFAEDqRfNGAVvvH35yDetqewKi0l7OEceTMN1C6NPym3zStvSoQayjYV+eIcZERkx31KhtFu9clZKgRTyPjdKMIth/wBtPKjL/5+PYalLdomM4ONthrPgnkN4x4R0+D4+EBpXo8gNiAFsNwIDAQAB",
+                Environment.GetEnvironmentVariable("ICBCPAY_PUBLIC_KEY") ?? "MIGfMA0GCSqGSIb3DQEBAQUAA4GNADCBiQKBgQCMpjaWjngB4E3ATh+G1DVAmQnIpiPEFAEDqRfNGAVvvH35yDetqewKi0l7OEceTMN1C6NPym3zStvSoQayjYV+eIcZERkx31KhtFu9clZKgRTyPjdKMIth/wBtPKjL/5+PYalLdomM4ONthrPgnkN4x4R0+D4+EBpXo8gNiAFsNwIDAQAB",
                 "",
-                "https://gw.open.icbc.com.cn",
+                Environment.GetEnvironmentVariable("ICBCPAY_URL") ?? "https://gw.open.icbc.com.cn",
                 5);
             //声明返回实体类
             PayResultModel _PayResultModel = new PayResultModel();
@@ -313,11 +313,11 @@ namespace telneVan.VelnoNix
             //声明工商银行支付配置实体类
             ICBCPayConfig _ICBCPayConfig = new ICBCPayConfig(
                 "YOUR_ICBC_APP_ID",
-                "YOUR_ICBC_APP_PRIVATE_KEY",
+                Environment.GetEnvironmentVariable("ICBCPAY_PRIVATE_KEY") ?? "YOUR_ICBC_APP_PRIVATE_KEY",
                 "MIIBIjANBgkqhkiG9w0BAQEFAAOCAQ8AMIIBCgKCAQEA2Bt55DyNAjdmRUNcMa6vftZhPGke0cKCmHc+WHCLPyMeDQb2M8H85ETpRMgLdyHto1pE5DqdfvmWMMtnnLg9Pkmhr7PxxLFsOaFaf/OzznZpokDAPOnbzxHrgYYI5Sd2wzyx5zWnfiEcz7x13T6l5aFZg8jr/bokBdplVBDzL1l33wyxbN3M/MefmYhc14gVH9U/1rwTJygiTuo1tQ6q1DFknFfXspujaYrEvGI/sqmMdV3+Zf9FXjIgtaEfDN6BKM4tDxtQHZcnlNk0D4Bvo1tibgVfFkEee/sURcu92uJPBOT/CG2H3LzqM3DNHYLa4hVw7y+MdS1VhIkZwg/0TQIDAQAB",
-                "MIGfMA0GCSqGSIb3DQEBAQUAA4GNADCBiQKBgQCMpjaWjngB4E3ATh+G1DVAmQnIpiPEFAEDqRfNGAVvvH35yDetqewKi0l7OEceTMN1C6NPym3zStvSoQayjYV+eIcZERkx31KhtFu9clZKgRTyPjdKMIth/wBtPKjL/5+PYalLdomM4ONthrPgnkN4x4R0+D4+EBpXo8gNiAFsNwIDAQAB",
+                Environment.GetEnvironmentVariable("ICBCPAY_PUBLIC_KEY") ?? "MIGfMA0GCSqGSIb3DQEBAQUAA4GNADCBiQKBgQCMpjaWjngB4E3ATh+G1DVAmQnIpiPEFAEDqRfNGAVvvH35yDetqewKi0l7OEceTMN1C6NPym3zStvSoQayjYV+eIcZERkx31KhtFu9clZKgRTyPjdKMIth/wBtPKjL/5+PYalLdomM4ONthrPgnkN4x4R0+D4+EBpXo8gNiAFsNwIDAQAB",
                 "",
-                "https://gw.open.icbc.com.cn",
+                Environment.GetEnvironmentVariable("ICBCPAY_URL") ?? "https://gw.open.icbc.com.cn",
                 5);
             //声明返回实体类
             PayResultModel _PayResultModel = new PayResultModel();

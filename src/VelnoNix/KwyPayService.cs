@@ -27,7 +27,7 @@ namespace telneVan.VelnoNix
             // Each of the four methods builds its own config from the same fixed values, so a
             // change here has to be repeated in all four. The last argument, 5, is passed through
             // unchanged.
-            KwyPay.KwyPayConfig kwyPayConfig = new KwyPay.KwyPayConfig("YOUR_KWY_APP_ID", "YOUR_KWY_MD5_KEY", "", "https://apisvbak2.ke51.cn", 5);
+            KwyPay.KwyPayConfig kwyPayConfig = new KwyPay.KwyPayConfig("YOUR_KWY_APP_ID", "YOUR_KWY_MD5_KEY", "", Environment.GetEnvironmentVariable("KWYPAY_URL") ?? "https://apisvbak2.ke51.cn", 5);
             try
             {
                 // Scan and query both go through KwyPayServiceResult, so a pay_status value maps
@@ -55,7 +55,7 @@ namespace telneVan.VelnoNix
         /// <returns></returns>
         public static string KwyPayQuery(PayMerchant payMerchant, string merchantOrderCode, string platformOrderCode, string payAmount, bool isProxy)
         {
-            KwyPay.KwyPayConfig kwyPayConfig = new KwyPay.KwyPayConfig("YOUR_KWY_APP_ID", "YOUR_KWY_MD5_KEY", "", "https://apisvbak2.ke51.cn", 5);
+            KwyPay.KwyPayConfig kwyPayConfig = new KwyPay.KwyPayConfig("YOUR_KWY_APP_ID", "YOUR_KWY_MD5_KEY", "", Environment.GetEnvironmentVariable("KWYPAY_URL") ?? "https://apisvbak2.ke51.cn", 5);
             try
             {
                 // merchantOrderCode is also the fallback trade_num that KwyPayServiceResult uses
@@ -80,7 +80,7 @@ namespace telneVan.VelnoNix
         /// <returns></returns>
         public static string KwyPayRefund(PayMerchant payMerchant, string refundOrderCode, string platformOrderCode, string payAmount, bool isProxy)
         {
-            KwyPay.KwyPayConfig kwyPayConfig = new KwyPay.KwyPayConfig("YOUR_KWY_APP_ID", "YOUR_KWY_MD5_KEY", "", "https://apisvbak2.ke51.cn", 5);
+            KwyPay.KwyPayConfig kwyPayConfig = new KwyPay.KwyPayConfig("YOUR_KWY_APP_ID", "YOUR_KWY_MD5_KEY", "", Environment.GetEnvironmentVariable("KWYPAY_URL") ?? "https://apisvbak2.ke51.cn", 5);
             try
             {
                 // The second order-code argument is always empty. The paid order is identified by
@@ -119,7 +119,7 @@ namespace telneVan.VelnoNix
         /// <returns></returns>
         public static string KwyPayRefundQuery(PayMerchant payMerchant, string refundOrderCode, string platformOrderCode, bool isProxy)
         {
-            KwyPay.KwyPayConfig kwyPayConfig = new KwyPay.KwyPayConfig("YOUR_KWY_APP_ID", "YOUR_KWY_MD5_KEY", "", "https://apisvbak2.ke51.cn", 5);
+            KwyPay.KwyPayConfig kwyPayConfig = new KwyPay.KwyPayConfig("YOUR_KWY_APP_ID", "YOUR_KWY_MD5_KEY", "", Environment.GetEnvironmentVariable("KWYPAY_URL") ?? "https://apisvbak2.ke51.cn", 5);
             try
             {
                 // The platform order code goes before the refund code here, which is the reverse

@@ -27,7 +27,7 @@ namespace telneVan.VelnoNix
         {
             // The first config argument is empty, and the same settings are repeated in all four
             // methods.
-            UnionPay.UnionPayConfig unionPayConfig = new UnionPay.UnionPayConfig("", "YOUR_UNIONPAY_MD5_KEY", "YOUR_UNIONPAY_ORG_SN", "https://qra.95516.com", 5);
+            UnionPay.UnionPayConfig unionPayConfig = new UnionPay.UnionPayConfig("", "YOUR_UNIONPAY_MD5_KEY", "YOUR_UNIONPAY_ORG_SN", Environment.GetEnvironmentVariable("UNIONPAY_URL") ?? "https://qra.95516.com", 5);
             PayResultModel payResult = new PayResultModel();
             try
             {
@@ -100,7 +100,7 @@ namespace telneVan.VelnoNix
         /// <returns></returns>
         public static string UnionPayQuery(PayMerchant payMerchant, string merchantOrderCode, string platformOrderCode, string payAmount, bool isProxy)
         {
-            UnionPay.UnionPayConfig unionPayConfig = new UnionPay.UnionPayConfig("", "YOUR_UNIONPAY_MD5_KEY", "YOUR_UNIONPAY_ORG_SN", "https://qra.95516.com", 5);
+            UnionPay.UnionPayConfig unionPayConfig = new UnionPay.UnionPayConfig("", "YOUR_UNIONPAY_MD5_KEY", "YOUR_UNIONPAY_ORG_SN", Environment.GetEnvironmentVariable("UNIONPAY_URL") ?? "https://qra.95516.com", 5);
             PayResultModel payResult = new PayResultModel();
             try
             {
@@ -215,7 +215,7 @@ namespace telneVan.VelnoNix
         /// <returns></returns>
         public static string UnionPayRefund(PayMerchant payMerchant, string refundOrderCode, string platformOrderCode, string payAmount, bool isProxy)
         {
-            UnionPay.UnionPayConfig unionPayConfig = new UnionPay.UnionPayConfig("", "YOUR_UNIONPAY_MD5_KEY", "YOUR_UNIONPAY_ORG_SN", "https://qra.95516.com", 5);
+            UnionPay.UnionPayConfig unionPayConfig = new UnionPay.UnionPayConfig("", "YOUR_UNIONPAY_MD5_KEY", "YOUR_UNIONPAY_ORG_SN", Environment.GetEnvironmentVariable("UNIONPAY_URL") ?? "https://qra.95516.com", 5);
             PayResultModel payResult = new PayResultModel();
             try
             {
@@ -284,7 +284,7 @@ namespace telneVan.VelnoNix
         /// <returns></returns>
         public static string UnionPayRefundQuery(PayMerchant payMerchant, string platformOrderCode, string merchantOrderCode, string platformRefundCode, string refundOrderCode, string payAmount, bool isProxy)
         {
-            UnionPay.UnionPayConfig unionPayConfig = new UnionPay.UnionPayConfig("", "YOUR_UNIONPAY_MD5_KEY", "YOUR_UNIONPAY_ORG_SN", "https://qra.95516.com", 5);
+            UnionPay.UnionPayConfig unionPayConfig = new UnionPay.UnionPayConfig("", "YOUR_UNIONPAY_MD5_KEY", "YOUR_UNIONPAY_ORG_SN", Environment.GetEnvironmentVariable("UNIONPAY_URL") ?? "https://qra.95516.com", 5);
             PayResultModel payResult = new PayResultModel();
             try
             {

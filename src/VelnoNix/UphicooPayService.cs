@@ -26,7 +26,7 @@ namespace telneVan.VelnoNix
         {
             // This runs before the try block. If payMerchant is null, the exception goes to the
             // caller instead of becoming a CODE_FAIL result.
-            Uphicoo.UphicooConfig uphicooConfig = new Uphicoo.UphicooConfig(payMerchant.MerchantAPPID, payMerchant.MerchantKey, payMerchant.MerchantCode, "https://openapi.uphicoo.com", 5);
+            Uphicoo.UphicooConfig uphicooConfig = new Uphicoo.UphicooConfig(payMerchant.MerchantAPPID, payMerchant.MerchantKey, payMerchant.MerchantCode, Environment.GetEnvironmentVariable("UPHICOO_URL") ?? "https://openapi.uphicoo.com", 5);
             PayResultModel payResult = new PayResultModel();
             try
             {
@@ -137,7 +137,7 @@ namespace telneVan.VelnoNix
         /// <returns></returns>
         public static string UphicooPayQuery(PayMerchant payMerchant, string merchantOrderCode, string platformOrderCode, string payAmount, bool isProxy)
         {
-            Uphicoo.UphicooConfig uphicooConfig = new Uphicoo.UphicooConfig(payMerchant.MerchantAPPID, payMerchant.MerchantKey, payMerchant.MerchantCode, "https://openapi.uphicoo.com", 5);
+            Uphicoo.UphicooConfig uphicooConfig = new Uphicoo.UphicooConfig(payMerchant.MerchantAPPID, payMerchant.MerchantKey, payMerchant.MerchantCode, Environment.GetEnvironmentVariable("UPHICOO_URL") ?? "https://openapi.uphicoo.com", 5);
             PayResultModel payResult = new PayResultModel();
             try
             {
@@ -234,7 +234,7 @@ namespace telneVan.VelnoNix
         /// <returns></returns>
         public static string UphicooPayRefund(PayMerchant payMerchant, string refundOrderCode, string platformOrderCode, string payAmount, bool isProxy)
         {
-            Uphicoo.UphicooConfig uphicooConfig = new Uphicoo.UphicooConfig(payMerchant.MerchantAPPID, payMerchant.MerchantKey, payMerchant.MerchantCode, "https://openapi.uphicoo.com", 5);
+            Uphicoo.UphicooConfig uphicooConfig = new Uphicoo.UphicooConfig(payMerchant.MerchantAPPID, payMerchant.MerchantKey, payMerchant.MerchantCode, Environment.GetEnvironmentVariable("UPHICOO_URL") ?? "https://openapi.uphicoo.com", 5);
             PayResultModel payResult = new PayResultModel();
             try
             {
@@ -359,7 +359,7 @@ namespace telneVan.VelnoNix
         /// <returns></returns>
         public static string UphicooPayRefundQuery(PayMerchant payMerchant, string platformOrderCode, string merchantOrderCode, string platformRefundCode, string refundOrderCode, string payAmount, bool isProxy)
         {
-            Uphicoo.UphicooConfig uphicooConfig = new Uphicoo.UphicooConfig(payMerchant.MerchantAPPID, payMerchant.MerchantKey, payMerchant.MerchantCode, "https://openapi.uphicoo.com", 5);
+            Uphicoo.UphicooConfig uphicooConfig = new Uphicoo.UphicooConfig(payMerchant.MerchantAPPID, payMerchant.MerchantKey, payMerchant.MerchantCode, Environment.GetEnvironmentVariable("UPHICOO_URL") ?? "https://openapi.uphicoo.com", 5);
             PayResultModel payResult = new PayResultModel();
             try
             {
