@@ -4,9 +4,6 @@ using System.Net;
 using System.Net.Sockets;
 using Newtonsoft.Json;
 using PayGateway;
-using telneVan;
-using telneVan.PayModel;
-using telneVan.PayUtils;
 using telneVan.PayUtils.MobilePayConfig;
 using Xunit;
 
@@ -55,51 +52,5 @@ namespace telneVan.Tests
     [CollectionDefinition("Gateway")]
     public class GatewayCollection : ICollectionFixture<GatewayFixture>
     {
-    }
-
-    /// <summary>
-    /// NorvoRioService calls as a point-of-sale program makes them, read back as PayResultModel.
-    /// </summary>
-    public static class Pos
-    {
-        public const string AuthCode = "134567890123456789";
-
-        public static string NewNo(string prefix) => prefix + Guid.NewGuid().ToString("N").Substring(0, 24);
-
-        public static PayResultModel Read(string json) => JsonConvert.DeserializeObject<PayResultModel>(json);
-
-        public static PayResultModel Pay(MobilePayOperators op, PayMerchant merchant, string orderCode, bool isProxy = false, string payDesc = "") =>
-            Read(NorvoRioService.ESTScanPay(op, merchant, AuthCode, orderCode, "0.01", payDesc, isProxy));
-
-        public static PayResultModel Query(MobilePayOperators op, PayMerchant merchant, string orderCode, string tradeNo) =>
-            Read(NorvoRioService.ObveBexQuery(op, merchant, orderCode, tradeNo, "0.01", "WECHAT", 1, false));
-
-        public static PayResultModel Refund(MobilePayOperators op, PayMerchant merchant, string refundCode, string tradeNo, string amount = "0.01") =>
-            Read(NorvoRioService.ObveBexRefund(op, merchant, refundCode, tradeNo, amount, false));
-
-        public static PayResultModel RefundQuery(MobilePayOperators op, PayMerchant merchant, string refundCode, string tradeNo) =>
-            Read(NorvoRioService.ObveBexRefundQuery(op, merchant, refundCode, tradeNo, "0.01", false));
-
-        /// <summary>
-        /// Pays a new order, queries it by the trade_no the pay returned, refunds it whole and
-        /// queries the refund; asserts each result_code.
-        /// </summary>
-        public static void AssertFlow(MobilePayOperators op, PayMerchant merchant, string refundQueryCode = "100", string payDesc = "")
-        {
-            string orderCode = NewNo("T"), refundCode = NewNo("R");
-            PayResultModel pay = Pay(op, merchant, orderCode, false, payDesc);
-            Assert.Equal("100", pay.result_code);
-            Assert.False(string.IsNullOrEmpty(pay.trade_no));
-
-            PayResultModel query = Query(op, merchant, orderCode, pay.trade_no);
-            Assert.Equal("100", query.result_code);
-            Assert.Equal(orderCode, query.trade_num);
-
-            Assert.Equal("100", Refund(op, merchant, refundCode, pay.trade_no).result_code);
-
-            PayResultModel refundQuery = RefundQuery(op, merchant, refundCode, pay.trade_no);
-            Assert.Equal(refundQueryCode, refundQuery.result_code);
-            Assert.Equal(refundCode, refundQuery.trade_num);
-        }
     }
 }

@@ -6,39 +6,20 @@ using Xunit;
 
 namespace telneVan.Tests
 {
-    [Collection("Gateway")]
-    public class KwyPayTests
+    public class KwyPayTests : ChannelTests
     {
-        private const MobilePayOperators Op = MobilePayOperators.kwypay;
-        private readonly GatewayFixture gateway;
-
-        public KwyPayTests(GatewayFixture gateway)
+        public KwyPayTests(GatewayFixture gateway) : base(gateway, MobilePayOperators.kwypay)
         {
-            this.gateway = gateway;
-        }
-
-        [Fact]
-        public void Pay_query_refund_and_refund_query_succeed()
-        {
-            Pos.AssertFlow(Op, gateway.Merchant());
-        }
-
-        [Fact]
-        public void Pay_through_the_proxy_succeeds()
-        {
-            Assert.Equal("100", Pos.Pay(Op, gateway.Merchant(), Pos.NewNo("T"), isProxy: true).result_code);
         }
 
         [Fact]
         public void Refund_beyond_what_is_left_and_query_of_unknown_order_carry_the_gateway_errmsg()
         {
-            PayResultModel pay = Pos.Pay(Op, gateway.Merchant(), Pos.NewNo("T"));
-
-            PayResultModel refund = Pos.Refund(Op, gateway.Merchant(), Pos.NewNo("R"), pay.trade_no, "0.02");
+            PayResultModel refund = RefundBeyondWhatIsLeft();
             Assert.Equal(((int)EnumResultCode.CODE_REFUNID_ERROR).ToString(), refund.result_code);
             Assert.Equal("退款金额超过可退金额", refund.result_desc);
 
-            PayResultModel query = Pos.Query(Op, gateway.Merchant(), Pos.NewNo("T"), "");
+            PayResultModel query = Query(NewNo("T"), "");
             Assert.Equal(((int)EnumResultCode.CODE_REFUNID_ERROR).ToString(), query.result_code);
             Assert.Equal("订单不存在", query.result_desc);
         }
@@ -48,7 +29,7 @@ namespace telneVan.Tests
         {
             KwyPayConfig config = new KwyPayConfig("YOUR_KWY_APP_ID", "YOUR_KWY_MD5_KEY", "", Environment.GetEnvironmentVariable("KWYPAY_URL"));
 
-            var result = KwyPayAPI.WebPay(config, gateway.Merchant(), Pos.NewNo("W"), "0.01", false);
+            var result = KwyPayAPI.WebPay(config, Gateway.Merchant(), NewNo("W"), "0.01", false);
 
             Assert.Equal("0", result.errcode);
             Assert.False(string.IsNullOrEmpty(result.pay_info.link_url));

@@ -86,7 +86,7 @@ namespace telneVan.ICBCPay.Common
         /// </summary>
         private T ReadResponse<T>(AbstractIcbcRequest<T> request, string respString) where T : IcbcResponse
         {
-            JObject reply = JObject.Parse(respString);
+            JObject reply = JsonConvert.DeserializeObject<JObject>(respString, new JsonSerializerSettings { DateParseHandling = DateParseHandling.None });
             JToken biz = reply["response_biz_content"];
             using (RSA rsa = RSA.Create())
             {
