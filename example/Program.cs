@@ -14,6 +14,15 @@ class Program
 {
     static void Main(string[] args)
     {
+        // without the settings the library would call the real gateways
+        foreach (string setting in new[] { "KWYPAY_URL", "UNIONPAY_URL", "CCBPAY_URL", "CCBPAY_REFUND_URL", "GZNXPAY_URL", "ICBCPAY_URL", "UPHICOO_URL" })
+        {
+            if (Environment.GetEnvironmentVariable(setting) == null)
+            {
+                Console.Error.WriteLine(setting + " is not set: load the settings first (. stubs/settings.sh)");
+                Environment.Exit(1);
+            }
+        }
         MobilePayOperators payOperator = Enum.Parse<MobilePayOperators>(args[0]);
         bool isProxy = args.Length > 1 && args[1] == "proxy";
         PayMerchant merchant = JsonConvert.DeserializeObject<PayMerchant>(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "test-merchant.json")));

@@ -21,7 +21,8 @@ namespace telneVan.VelnoNix
         public static string CCBPayScan(PayUtils.MobilePayConfig.PayMerchant payMerchant, string authCode, string orderCode, string oderAmount, string payDesc, bool isProxy)
         {
             // A null payMerchant throws here, before the try block. The config is rebuilt on every
-            // call from fixed hosts; only the shop code comes from the merchant.
+            // call from the CCBPAY_URL and CCBPAY_REFUND_URL settings, else fixed hosts; only the
+            // shop code comes from the merchant.
             CCBPayConfig CCBIPayConfig = new CCBPayConfig("", "", payMerchant.MerchantShopCode, Environment.GetEnvironmentVariable("CCBPAY_URL") ?? "https://ibsbjstar.ccb.com.cn", Environment.GetEnvironmentVariable("CCBPAY_REFUND_URL") ?? "http://203.0.113.10:13080", 5);
             PayResultModel resultData = new PayResultModel();
             //开始调用服务接口
