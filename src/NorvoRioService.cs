@@ -161,7 +161,7 @@ namespace telneVan
                 case MobilePayOperators.kwypay:
                     return KwyPayService.KwyPayRefundQuery(payMerchant, refundOrderCode, platformOrderCode, isProxy);
                 case MobilePayOperators.unionpay:
-                    return UnionPayService.UnionPayRefundQuery(payMerchant, platformOrderCode, "", platformOrderCode, refundOrderCode, payAmount, isProxy);
+                    return UnionPayService.UnionPayRefundQuery(payMerchant, platformOrderCode, "", "", refundOrderCode, payAmount, isProxy);
                 case MobilePayOperators.gznxpay:
                     // platformOrderCode is passed twice, with an empty string between the two
                     // copies. The argument order differs from the other dispatch methods, so keep

@@ -165,6 +165,8 @@ namespace PayGateway
             return order;
         }
 
-        public Refund FindRefund(string refundNo) => orders.SelectMany(o => o.Refunds).FirstOrDefault(r => !string.IsNullOrEmpty(refundNo) && r.RefundNo == refundNo);
+        public IEnumerable<Refund> Refunds => orders.SelectMany(o => o.Refunds);
+
+        public Refund FindRefund(string refundNo) => Refunds.FirstOrDefault(r => !string.IsNullOrEmpty(refundNo) && r.RefundNo == refundNo);
     }
 }

@@ -75,8 +75,10 @@ namespace PayGateway
 
         private static Dictionary<string, string> RefundQuery(Dictionary<string, string> request)
         {
-            Refund found = Book.FindRefund(request.GetValueOrDefault("out_refund_no"));
-            List<Refund> refunds = found != null ? new List<Refund> { found }
+            // The most specific number given decides: refund_id, then out_refund_no, then the order's numbers.
+            string refundId = request.GetValueOrDefault("refund_id"), refundNo = request.GetValueOrDefault("out_refund_no");
+            List<Refund> refunds = !string.IsNullOrEmpty(refundId) ? Book.Refunds.Where(r => r.PlatformRefundNo == refundId).ToList()
+                : !string.IsNullOrEmpty(refundNo) ? Book.Refunds.Where(r => r.RefundNo == refundNo).ToList()
                 : Book.Find(request.GetValueOrDefault("transaction_id"), request.GetValueOrDefault("out_trade_no"))?.Refunds ?? new List<Refund>();
             if (refunds.Count == 0) return Fail("REFUNDNOTEXIST", "退款单不存在");
             Dictionary<string, string> reply = new Dictionary<string, string> { { "result_code", "0" }, { "refund_count", refunds.Count.ToString() } };

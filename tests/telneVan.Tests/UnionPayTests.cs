@@ -11,7 +11,7 @@ namespace telneVan.Tests
         }
 
         [Fact]
-        public void Refund_beyond_what_is_left_and_query_of_unknown_order_are_refused()
+        public void Refund_beyond_what_is_left_and_queries_of_unknown_order_and_refund_are_refused()
         {
             PayResultModel refund = RefundBeyondWhatIsLeft();
             Assert.Equal(((int)EnumResultCode.CODE_REFUNID_ERROR).ToString(), refund.result_code);
@@ -20,6 +20,12 @@ namespace telneVan.Tests
             PayResultModel query = Query(NewNo("T"), "");
             Assert.Equal(((int)EnumResultCode.CODE_PARAM_PRESENT_ERROR).ToString(), query.result_code);
             Assert.Equal("订单不存在", query.result_desc);
+
+            string tradeNo = Pay(NewNo("T")).trade_no;
+            Assert.Equal("100", Refund(NewNo("R"), tradeNo).result_code);
+            PayResultModel refundQuery = RefundQuery(NewNo("R"), tradeNo);
+            Assert.Equal(((int)EnumResultCode.CODE_REFUNID_ERROR).ToString(), refundQuery.result_code);
+            Assert.Equal("REFUNDNOTEXIST", refundQuery.result_desc);
         }
     }
 }
