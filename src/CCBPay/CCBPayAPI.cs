@@ -309,7 +309,7 @@ namespace telneVan.CCBPay
             }
             catch
             {
-                return "";
+                throw;
             }
         }
 

@@ -96,8 +96,7 @@ namespace telneVan.GZNXPay
             }
             else
             {
-                // On failure HttpUrlPost returns the exception message instead of JSON. The
-                // DeserializeObject call below then throws, so callers must catch.
+                // On failure HttpUrlPost throws, so callers must catch.
                 string result = HttpUrlPost(postData, payConfig.ScanURL, "application/json", payConfig.PlatformTimeout);
                 return JsonConvert.DeserializeObject<GZNXPayResultModel>(result);
             }
@@ -406,11 +405,11 @@ namespace telneVan.GZNXPay
                     return sResponseResult;
                 }
             }
-            catch (Exception ex)
+            catch
             {
                 // Any failure, including a non-2xx status (which GetResponse throws as a
-                // WebException), returns the exception message as if it were the response body.
-                return ex.Message;
+                // WebException), is thrown on to the caller with its own message.
+                throw;
             }
         }
     }

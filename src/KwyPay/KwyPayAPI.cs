@@ -241,8 +241,8 @@ namespace telneVan.KwyPay
         /// </summary>
         /// <param name="payConfig">支付配置类</param>
         /// <param name="merchantInfo">ES商户类</param>
-        /// <param name="platformOrderCode">ES的退款订单号</param>
-        /// <param name="refundOrderCode">K公付的退款订单号</param>
+        /// <param name="platformOrderCode">平台订单号</param>
+        /// <param name="refundOrderCode">ES商户的退款订单号</param>
         /// <param name="isProxy">是否使用K代理支付</param>
         /// <returns></returns>
         public static RefundQueryResultModel RefundOrderQuery(KwyPayConfig payConfig, PayMerchant merchantInfo, string platformOrderCode, string refundOrderCode, bool isProxy)
@@ -257,7 +257,8 @@ namespace telneVan.KwyPay
                 { "nonce_str","0"},
                 { "time_stamp", Convert.ToInt32((DateTime.Now - new DateTime(1970, 1, 1).ToLocalTime()).TotalSeconds).ToString()}
             };
-            // out_refund_no is added and signed only when refundOrderCode is non-empty.
+            // Each id is added and signed only when it is non-empty, as in OrderQuery.
+            if (!string.IsNullOrEmpty(platformOrderCode)) StockMessage.Add("transaction_id", platformOrderCode);//平台订单号
             if (!string.IsNullOrEmpty(refundOrderCode)) StockMessage.Add("out_refund_no", refundOrderCode);
             StockMessage.Add("sign", ApiParamSign(StockMessage, payConfig.PlatformKey));//签名信息
 

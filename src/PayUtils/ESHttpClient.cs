@@ -1,4 +1,7 @@
+using System;
 using System.Linq;
+using System.Net;
+using System.Net.Http;
 using System.Text;
 using System.Web;
 
@@ -16,7 +19,7 @@ namespace telneVan.PayUtils
         /// <param name="requestUrl">发送URL</param>
         /// <param name="contentType">内容类型</param>
         /// <param name="timeout">超时时间(单位:秒，0为不设置)</param>
-        /// <returns>返回URL的响应数据；失败时返回异常信息</returns>
+        /// <returns>返回URL的响应数据；失败时抛出异常</returns>
         public static string HttpUrlPost(string postData, string requestUrl, string contentType, int timeout)
         {
             return GZNXPay.GZNXPayAPI.HttpUrlPost(postData, requestUrl, contentType, timeout);
@@ -42,6 +45,14 @@ namespace telneVan.PayUtils
                 }));
             }
             return HttpUrlPost(postData, requestUrl, contentType, timeout);
+        }
+
+        /// <summary>
+        /// 发送失败或超时(直连的WebException，经代理的HttpRequestException或取消)：对方可能已受理，结果未确定
+        /// </summary>
+        public static bool IsSendFailure(Exception ex)
+        {
+            return ex is WebException || ex is HttpRequestException || ex is OperationCanceledException;
         }
     }
 }

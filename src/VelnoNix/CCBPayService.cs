@@ -93,8 +93,9 @@ namespace telneVan.VelnoNix
             catch (Exception ex)
             {
                 // Exceptions from the gateway call, including JSON parse errors, become 999 with
-                // the exception text appended.
-                resultData.result_code = 999.ToString();
+                // the exception text appended, or 101 when the send failed or timed out, as the
+                // bank may have taken the payment.
+                resultData.result_code = (PayUtils.ESHttpClient.IsSendFailure(ex) ? 101 : 999).ToString();
                 resultData.trade_no = "";
                 resultData.trade_num = orderCode;
                 resultData.result_desc = "建设银行反扫交易接口调用失败：" + ex.Message;
@@ -133,6 +134,13 @@ namespace telneVan.VelnoNix
                         case "U":
                         case "Q"://进行中
                             resultData.result_code = 101.ToString();
+                            resultData.trade_no = orderPay.ORDERID;
+                            resultData.trade_num = merchantOrderCode;
+                            resultData.result_desc = orderPay.ERRMSG;
+                            break;
+
+                        default://未知错误
+                            resultData.result_code = 999.ToString();
                             resultData.trade_no = orderPay.ORDERID;
                             resultData.trade_num = merchantOrderCode;
                             resultData.result_desc = orderPay.ERRMSG;

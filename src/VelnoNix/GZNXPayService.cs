@@ -165,10 +165,11 @@ namespace telneVan.VelnoNix
             }
             catch (Exception ex)
             {
-                // Any exception becomes code 999 with the exception message, so callers always get
+                // Any exception becomes code 999 with the exception message, or 101 when the send
+                // failed or timed out, as the bank may have taken the payment; callers always get
                 // JSON back and never a thrown error. trade_num still echoes the caller's order
-                // number so the failure can be matched to its order.
-                model.result_code = 999.ToString();
+                // number so the result can be matched to its order.
+                model.result_code = (PayUtils.ESHttpClient.IsSendFailure(ex) ? 101 : 999).ToString();
                 model.trade_no = "";
                 model.trade_num = orderCode;
                 model.result_desc = "贵州农信反扫交易接口调用失败：" + ex.Message;

@@ -2,6 +2,7 @@ using System;
 using telneVan.ICBCPay;
 using telneVan.ICBCPay.Model;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using telneVan.PayModel;
 using telneVan.PayUtils.MobilePayConfig;
 
@@ -114,8 +115,9 @@ namespace telneVan.VelnoNix
             catch (Exception ex)
             {
                 // The exception message is appended to a fixed prefix, so the text shows which of
-                // the four operations failed.
-                _PayResultModel.result_code = ((int)CommonEnums.PayCodeEnums.EXCEPTION).ToString();//异常
+                // the four operations failed. A send that failed or timed out is ORDERING, as the
+                // bank may have taken the payment.
+                _PayResultModel.result_code = ((int)(PayUtils.ESHttpClient.IsSendFailure(ex) ? CommonEnums.PayCodeEnums.ORDERING : CommonEnums.PayCodeEnums.EXCEPTION)).ToString();//异常或发送失败
                 _PayResultModel.trade_no = "";//工商银行支付单号
                 _PayResultModel.trade_num = orderCode;//商户订单号
                 _PayResultModel.result_desc = "工商银行反扫交易接口调用失败：" + ex.Message;
@@ -333,10 +335,9 @@ namespace telneVan.VelnoNix
                     // is checked as well.
                     if (_res.return_code == "0")
                     {
-                        // Success here rests only on refund_json_list being present. The entries
-                        // inside the list are not inspected, so a list that is present but empty
-                        // still counts as SUCCESS.
-                        if (_res.refund_json_list != null)
+                        // Success needs refund_json_list to hold at least one refund; a list that
+                        // is missing or empty is reported below as a failed or unknown refund.
+                        if (!string.IsNullOrWhiteSpace(_res.refund_json_list) && JArray.Parse(_res.refund_json_list).Count > 0)
                         {
                             _PayResultModel.result_code = ((int)CommonEnums.PayCodeEnums.SUCCESS).ToString();//成功
                             _PayResultModel.trade_no = _res.order_id;//工商银行支付单号

@@ -37,10 +37,11 @@ namespace telneVan.VelnoNix
             }
             catch (Exception ex)
             {
-                // If an exception reaches here, the result is CODE_FAIL with an empty trade_no.
-                // trade_num still carries the caller's order code, so the caller can match the
-                // failure to its order.
-                return JsonConvert.SerializeObject(new PayResultModel { result_code = EnumResultCode.CODE_FAIL.GetHashCode().ToString(), trade_no = "", trade_num = orderCode, result_desc = "客无忧反扫交易接口调用失败：" + ex.Message });
+                // If an exception reaches here, the result is CODE_FAIL with an empty trade_no,
+                // or CODE_NOTSURE when the send failed or timed out, as the gateway may have taken
+                // the payment. trade_num still carries the caller's order code, so the caller can
+                // match the result to its order and query it.
+                return JsonConvert.SerializeObject(new PayResultModel { result_code = (PayUtils.ESHttpClient.IsSendFailure(ex) ? EnumResultCode.CODE_NOTSURE : EnumResultCode.CODE_FAIL).GetHashCode().ToString(), trade_no = "", trade_num = orderCode, result_desc = "客无忧反扫交易接口调用失败：" + ex.Message });
             }
         }
 

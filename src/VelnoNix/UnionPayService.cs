@@ -47,7 +47,7 @@ namespace telneVan.VelnoNix
                     return JsonConvert.SerializeObject(payResult);
                 }
                 // status "0" means the request reached the platform. A non-"0" status is treated
-                // as failed and carries err_msg.
+                // as failed and carries message.
                 if (queryResultModel.status == "0")
                 {
                     if (queryResultModel.result_code == "0")
@@ -75,13 +75,14 @@ namespace telneVan.VelnoNix
                     payResult.result_code = EnumResultCode.CODE_REFUNID_ERROR.GetHashCode().ToString();
                     payResult.trade_no = "";
                     payResult.trade_num = orderCode;
-                    payResult.result_desc = queryResultModel.err_msg;
+                    payResult.result_desc = queryResultModel.message;
                     return JsonConvert.SerializeObject(payResult);
                 }
             }
             catch (Exception ex)
             {
-                payResult.result_code = EnumResultCode.CODE_FAIL.GetHashCode().ToString();
+                // A send that failed or timed out may have taken the payment: query it again.
+                payResult.result_code = (PayUtils.ESHttpClient.IsSendFailure(ex) ? EnumResultCode.CODE_NOTSURE : EnumResultCode.CODE_FAIL).GetHashCode().ToString();
                 payResult.trade_no = "";
                 payResult.trade_num = orderCode;
                 payResult.result_desc = "系统异常：" + ex.Message;

@@ -116,7 +116,8 @@ namespace telneVan.VelnoNix
             }
             catch (Exception ex)
             {
-                payResult.result_code = EnumResultCode.CODE_FAIL.GetHashCode().ToString();
+                // A send that failed or timed out may have taken the payment: query it again.
+                payResult.result_code = (PayUtils.ESHttpClient.IsSendFailure(ex) ? EnumResultCode.CODE_NOTSURE : EnumResultCode.CODE_FAIL).GetHashCode().ToString();
                 payResult.trade_no = "";
                 payResult.trade_num = orderCode;
                 payResult.result_desc = "重庆嗨客反扫交易接口调用失败：" + ex.Message;

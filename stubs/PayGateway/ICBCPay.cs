@@ -63,8 +63,8 @@ namespace PayGateway
         private static object RejectQuery(JObject biz)
         {
             Order order = Find(biz);
-            List<Refund> refunds = order?.Refunds.Where(r => r.RefundNo == (string)biz["reject_no"]).ToList() ?? new List<Refund>();
-            if (refunds.Count == 0) return Fail("5", "退款记录不存在");
+            if (order == null) return Fail("5", "订单不存在");
+            List<Refund> refunds = order.Refunds.Where(r => r.RefundNo == (string)biz["reject_no"]).ToList();
             return new
             {
                 return_code = "0",

@@ -89,7 +89,8 @@ namespace PayGateway
 
         private static object RefundOrderQuery(NameValueCollection form)
         {
-            return Book.FindRefund(form["out_refund_no"]) == null ? Error("40007", "退款单不存在") : new { errcode = "0", errmsg = "ok", status = "退款成功" };
+            Refund refund = string.IsNullOrEmpty(form["out_refund_no"]) ? Book.Find(form["transaction_id"])?.Refunds.LastOrDefault() : Book.FindRefund(form["out_refund_no"]);
+            return refund == null ? Error("40007", "退款单不存在") : new { errcode = "0", errmsg = "ok", status = "退款成功" };
         }
     }
 }

@@ -9,7 +9,8 @@ namespace telneVan.Tests
 {
     /// <summary>
     /// The jobs every channel offers, through NorvoRioService as a point-of-sale program calls it:
-    /// pay, query, refund and refund query in a row, and a pay through the MobilePayProxy stand-in.
+    /// pay, query, refund and refund query in a row, a pay through the MobilePayProxy stand-in, and a
+    /// pay whose send fails.
     /// </summary>
     [Collection("Gateway")]
     public abstract class ChannelTests
@@ -50,6 +51,24 @@ namespace telneVan.Tests
         public void Pay_through_the_proxy()
         {
             Assert.Equal("100", Pay(NewNo("T"), isProxy: true).result_code);
+        }
+
+        /// <summary>A pay whose send fails (here the gateway answers 404) may have been taken: 101, with the real error.</summary>
+        [Fact]
+        public void Pay_whose_send_fails_is_uncertain_and_tells_why()
+        {
+            string setting = Op.ToString().ToUpperInvariant() + "_URL";
+            Environment.SetEnvironmentVariable(setting, Gateway.Url + "/down");
+            try
+            {
+                PayResultModel pay = Pay(NewNo("T"));
+                Assert.Equal("101", pay.result_code);
+                Assert.Contains("(404)", pay.result_desc);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable(setting, Gateway.Url);
+            }
         }
 
         protected static string NewNo(string prefix) => prefix + Guid.NewGuid().ToString("N").Substring(0, 24);

@@ -14,7 +14,7 @@ namespace telneVan.Tests
         }
 
         [Fact]
-        public void Refund_beyond_what_is_left_and_query_of_unknown_order_get_ERROR()
+        public void Refund_beyond_what_is_left_and_queries_of_unknown_order_and_refund_get_ERROR()
         {
             PayResultModel refund = RefundBeyondWhatIsLeft();
             Assert.Equal(Error, refund.result_code);
@@ -23,6 +23,8 @@ namespace telneVan.Tests
             PayResultModel query = Query(NewNo("T"), "");
             Assert.Equal(Error, query.result_code);
             Assert.Equal("支付记录不存在", query.result_desc);
+
+            Assert.Equal(Error, RefundQuery(NewNo("R"), Pay(NewNo("T")).trade_no).result_code);
         }
 
         [Fact]

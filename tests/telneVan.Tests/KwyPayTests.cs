@@ -25,6 +25,14 @@ namespace telneVan.Tests
         }
 
         [Fact]
+        public void Refund_query_by_the_platform_order_number_alone_finds_the_refund()
+        {
+            string tradeNo = Pay(NewNo("T")).trade_no;
+            Refund(NewNo("R"), tradeNo);
+            Assert.Equal("100", RefundQuery("", tradeNo).result_code);
+        }
+
+        [Fact]
         public void WebPay_answers_a_link_for_a_new_order()
         {
             KwyPayConfig config = new KwyPayConfig("YOUR_KWY_APP_ID", "YOUR_KWY_MD5_KEY", "", Environment.GetEnvironmentVariable("KWYPAY_URL"));
